@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -15,6 +18,7 @@ public static class Scenes
     public static Player player;
     public static TransparentBlock preview;
     public static GameObject pistol;
+    public static AudioSource placeSound, destroySound;
     public static Vignette vignette;
     public static Plate doorPlate, launchPlatePlate;
     public static Door door;
@@ -30,6 +34,33 @@ public static class Scenes
         SceneManager.LoadScene(name);
         Host.Frame();
     }
+
+    /// <summary>
+    /// Plays one line of input: `N KEY... AXIS=VALUE...` holds those for N frames; `click METHOD`
+    /// presses that UIButton method, then runs the frame of the load and the new scene's first.
+    /// </summary>
+    public static void Play(string line)
+    {
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        bool click = words[0] == "click";
+        Host.Hold(words.Skip(1).Where(word => !word.Contains('=') && !click).Select(Enum.Parse<KeyCode>),
+            words.Skip(1).Where(word => word.Contains('=')).ToDictionary(word => word.Split('=')[0].Replace('_', ' '),
+                word => float.Parse(word.Split('=')[1], CultureInfo.InvariantCulture)));
+        if (click)
+        {
+            typeof(UIButton).GetMethod(words[1]).Invoke(button, null);
+        }
+        for (int frames = click ? 2 : int.Parse(words[0]); frames > 0; frames--)
+        {
+            Host.Frame();
+        }
+    }
+
+    /// <summary>
+    /// The blocks the player has placed.
+    /// </summary>
+    public static List<GameObject> Blocks() =>
+        (List<GameObject>)typeof(Player).GetField("instantiatedBlocks", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(player);
 
     private static void Build(string name)
     {
@@ -56,14 +87,16 @@ public static class Scenes
         GameObject ghost = Box("Preview", 2, Vector3.zero, Vector3.one * 0.5f, true);
         ghost.AddComponent<Rigidbody>().isKinematic = true;
         player = body.AddComponent<Player>();
+        placeSound = body.AddComponent<AudioSource>();
+        destroySound = body.AddComponent<AudioSource>();
         preview = Set(ghost.AddComponent<TransparentBlock>(), "meshRenderer", ghost.GetComponent<MeshRenderer>(), "player", player,
             "unplaceableMaterial", new Material("Unplaceable"), "originalMaterial", new Material("Preview"));
-        Set(player, "transparentBlockScript", preview, "placeBlock", body.AddComponent<AudioSource>(), "destroyBlock", body.AddComponent<AudioSource>(),
+        Set(player, "transparentBlockScript", preview, "placeBlock", placeSound, "destroyBlock", destroySound,
             "volume", Set(body.AddComponent<Volume>(), "profile", profile), "playerCamera", eye.transform,
             "groundLayer", (LayerMask)(1 << 6 | 1 << 7), "obstructionLayer", (LayerMask)(1 << 8), "interactableLayer", (LayerMask)(1 << 6 | 1 << 7),
             "removingBlockMat", new Material("Removing"), "transparentBlock", ghost, "blockToInstantiate", block, "pistol", pistol,
             "baseMoveSpeed", 5f, "baseJumpForce", 5f, "groundCheckRadius", 1.1f, "moveSpeedDeterioration", 5f, "jumpForceDeterioration", 5f,
-            "vignetteDeterioration", 5f, "mouseSensitivity", 1f, "rayDistance", 6f, "coyoteTimeDuration", 0.2f);
+            "vignetteDeterioration", 5f, "mouseSensitivity", 1f, "rayDistance", 6f, "coyoteTimeDuration", 0.3f);
 
         door = Set(Box("Door", 0, new Vector3(0, 1.5f, 9), new Vector3(4, 3, 1)).AddComponent<Door>(),
             "pressesNeeded", 1, "desiredPosition", new Vector3(0, 3, 0), "doorSpeed", 2f);
@@ -79,12 +112,12 @@ public static class Scenes
     /// <summary>
     /// A plate: a pad on the floor, and above it a trigger tall enough to hold a placed block.
     /// </summary>
-    private static Plate Plate(Vector3 at, string target, Object driven)
+    private static Plate Plate(Vector3 at, string target, UnityEngine.Object driven)
     {
         Box(target + "Pad", 6, at + new Vector3(0, -0.24f, 0), new Vector3(2, 0.5f, 2));
         GameObject trigger = Box(target + "Plate", 2, at + Vector3.up, new Vector3(2, 2, 2), true);
         trigger.AddComponent<Rigidbody>().isKinematic = true;
-        return Set(trigger.AddComponent<Plate>(), target, driven, "pressingLayers", (LayerMask)(1 << 7 | 1 << 9), "materialToChange", new Material("Plate"));
+        return Set(trigger.AddComponent<Plate>(), target, driven, "pressingLayers", (LayerMask)(1 << 7 | 1 << 9), "materialToChange", trigger.GetComponent<MeshRenderer>().material);
     }
 
     /// <summary>
@@ -120,10 +153,9 @@ public static class Scenes
             return line;
         }
         Rigidbody body = player.GetComponent<Rigidbody>();
-        var blocks = (List<GameObject>)typeof(Player).GetField("instantiatedBlocks", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(player);
         return line + $" | pos={player.transform.position} vel={body.linearVelocity} grounded={player.isGrounded} launched={player.isBeingLaunched}"
             + $" | pistol={pistol.activeSelf} preview={preview.gameObject.activeSelf} at {preview.transform.position} placeable={preview.placeable}"
-            + $" blocks={blocks.Count} vignette={vignette.intensity.value:F2} | plates={doorPlate.pressed}/{launchPlatePlate.pressed}"
+            + $" blocks={Blocks().Count} vignette={vignette.intensity.value:F2} | plates={doorPlate.pressed}/{launchPlatePlate.pressed}"
             + $" door={door.transform.position} launch={Quaternion.Angle(Quaternion.identity, launchPlate.transform.rotation):F0}deg";
     }
 }
