@@ -216,6 +216,7 @@ public class JobTests : SceneTests
         Material material = Scenes.doorPlate.GetComponent<MeshRenderer>().material;
         Scenes.Play("40 Vertical=1");
         Assert.True(Scenes.doorPlate.pressed);
+        Assert.True(material.IsKeywordEnabled("_EMISSION"));
         Assert.Equal(1, Scenes.door.buttonPresses);
         Assert.Equal(new Color(0, 0.145f, 0.188f), material.GetColor("_EmissionColor"));
         Scenes.Play("40 Vertical=-1");

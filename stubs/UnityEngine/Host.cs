@@ -110,7 +110,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, Tab, Space, R, Mouse0, Mouse1
+        Tab, Space, R, Mouse0, Mouse1
     }
 
     /// <summary>
