@@ -34,6 +34,16 @@ public abstract class SceneTests
     }
 
     /// <summary>
+    /// Takes the tool out, turns right and places a block on the launch plate's plate.
+    /// </summary>
+    protected static void PlaceOnLaunchPlatePlate()
+    {
+        Scenes.Play("1 Tab");
+        Scenes.Play("1 Mouse_X=90 Mouse_Y=-22");
+        Scenes.Play("1 Mouse0");
+    }
+
+    /// <summary>
     /// Runs frames with the input held and counts the times the player is sent upwards.
     /// </summary>
     protected static int Rises(int frames, out float highest)
@@ -239,9 +249,7 @@ public class JobTests : SceneTests
     [Fact]
     public void J16_ABlockOnItsPlateMakesTheLaunchPlateLaunchThePlayerWithoutSteering()
     {
-        Scenes.Play("1 Tab");
-        Scenes.Play("1 Mouse_X=90 Mouse_Y=-22");
-        Scenes.Play("1 Mouse0");
+        PlaceOnLaunchPlatePlate();
         Scenes.Play("1 Tab Mouse_X=180 Mouse_Y=22");
         Scenes.Play("45 Vertical=1");
         Assert.True(Scenes.launchPlatePlate.pressed);

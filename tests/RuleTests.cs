@@ -25,9 +25,7 @@ public class RuleTests : SceneTests
     [Fact]
     public void PlateStaysPressedWhileAnyObjectIsOnItAndADestroyedOneLeavesIt()
     {
-        Scenes.Play("1 Tab");
-        Scenes.Play("1 Mouse_X=90 Mouse_Y=-22");
-        Scenes.Play("1 Mouse0");
+        PlaceOnLaunchPlatePlate();
         Scenes.Play("1 Tab Mouse_Y=22");
         Scenes.Play("40 Vertical=1");
         Scenes.Play("40 Vertical=-1");
@@ -94,7 +92,7 @@ public class RuleTests : SceneTests
         Scenes.player.transform.position = new Vector3(0, 5, 0);
         Scenes.Play(frames.ToString());
         Scenes.Play("2 Space");
-        return Scenes.player.GetComponent<Rigidbody>().linearVelocity.y > 0;
+        return Velocity.y > 0;
     }
 
     [Fact]

@@ -69,7 +69,7 @@ namespace UnityEngine
 
         private static void Call(string message, bool starting)
         {
-            foreach (MonoBehaviour behaviour in GameObject.scene.Where(o => !o.destroyed && o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList())
+            foreach (MonoBehaviour behaviour in GameObject.scene.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList())
             {
                 if (!behaviour.destroyed && behaviour.gameObject.activeInHierarchy && behaviour.started != starting)
                 {
