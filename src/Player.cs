@@ -368,9 +368,9 @@ public class Player : MonoBehaviour
     private Vector3 GetCorrectBlockPosition(RaycastHit _hit)
     {
         Vector3 hitNormal = _hit.normal;
-        // The preview is pushed out along the surface normal by twice the block's x scale from the
-        // hit point.
-        float blockOffset = blockToInstantiate.transform.localScale.x * 2;
+        // The preview is pushed out along the surface normal by half the block's x scale from the
+        // hit point, so it sits against the surface.
+        float blockOffset = blockToInstantiate.transform.localScale.x / 2;
 
         // return the position of the hit combined with the normals offset (the hit position plus the direction is normal to the surface)
         return _hit.point + (hitNormal * blockOffset); 

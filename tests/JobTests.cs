@@ -23,7 +23,8 @@ public abstract class SceneTests
     protected static string Look(GameObject block) => block.GetComponent<MeshRenderer>().material.name;
 
     /// <summary>
-    /// Takes the tool out, looks 45 degrees down and places a block at (0, 1, 1.6).
+    /// Takes the tool out, looks 45 degrees down and places a block on the floor at (0, 0.25, 1.6).
+    /// Its front face then stays in view.
     /// </summary>
     protected static GameObject PlaceAhead()
     {
@@ -133,7 +134,7 @@ public class JobTests : SceneTests
         Scenes.Play("1 Mouse_Y=-45");
         Assert.True(Scenes.preview.gameObject.activeSelf);
         Scenes.Play("1 Mouse0");
-        Scenes.Play("1 Mouse_Y=15");
+        Scenes.Play("1");
         Assert.Equal("Removing", Look(Scenes.Blocks()[0]));
         Scenes.Play("1 Tab");
         Assert.False(Scenes.pistol.activeSelf);
@@ -145,7 +146,7 @@ public class JobTests : SceneTests
     public void J8_LeftClickPlacesABlockAtThePreviewAndAnObstructionHidesIt()
     {
         GameObject block = PlaceAhead();
-        Assert.Equal("(0.00, 1.00, 1.60)", block.transform.position.ToString());
+        Assert.Equal("(0.00, 0.25, 1.60)", block.transform.position.ToString());
         Assert.True(Scenes.placeSound.isPlaying);
 
         TextWriter console = Console.Out;
@@ -161,11 +162,11 @@ public class JobTests : SceneTests
     public void J9_ABlockInViewIsHighlightedAndRightClickDestroysIt()
     {
         GameObject block = PlaceAhead();
-        Scenes.Play("1 Mouse_Y=15");
+        Scenes.Play("1");
         Assert.Equal("Removing", Look(block));
-        Scenes.Play("1 Mouse_Y=-15");
+        Scenes.Play("1 Mouse_Y=15");
         Assert.Equal("Blank", Look(block));
-        Scenes.Play("1 Mouse1 Mouse_Y=15");
+        Scenes.Play("1 Mouse1 Mouse_Y=-15");
         Assert.True(block == null);
         Assert.Empty(Scenes.Blocks());
         Assert.True(Scenes.destroySound.isPlaying);
@@ -183,7 +184,7 @@ public class JobTests : SceneTests
         Assert.InRange(Velocity.y, 3.7f, 3.9f);
 
         Scenes.Play("60");
-        Scenes.Play("1 Mouse1 Mouse_Y=15");
+        Scenes.Play("1 Mouse1");
         Scenes.Play("2 Vertical=1");
         Assert.Equal(5, Velocity.z, 3);
         Assert.Equal(0, Scenes.vignette.intensity.value);

@@ -117,11 +117,13 @@ public class RuleTests : SceneTests
         Scenes.Play("60");
         Assert.True(Scenes.preview.placeable);
 
-        Scenes.Play("1 Mouse0");
+        // 80 degrees down, the preview reaches into the player.
+        Scenes.Play("1 Mouse_Y=-35");
         Scenes.Play("2");
-        Assert.Single(Scenes.Blocks());
         Assert.False(Scenes.preview.placeable);
-        Scenes.Play("1 Mouse_Y=10");
+        Scenes.Play("1 Mouse0");
+        Assert.Empty(Scenes.Blocks());
+        Scenes.Play("1 Mouse_Y=35");
         Scenes.Play("1");
         Assert.True(Scenes.preview.placeable);
     }
