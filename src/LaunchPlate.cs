@@ -118,17 +118,17 @@ public class LaunchPlate : MonoBehaviour
         playerLaunched = false;
     }
 
-    private void OnTriggerEnter(Collider collision)
+    private void OnTriggerEnter(Collider collider)
     {
-        if (collision.gameObject.layer == 9) // if the trigger hits the player
+        if (collider.gameObject.layer == 9) // if the trigger hits the player
         {
             playerOnPlate = true;
         }
     }
 
-    private void OnTriggerExit(Collider collision)
+    private void OnTriggerExit(Collider collider)
     {
-        if (collision.gameObject.layer == 9) // if the trigger hits the player
+        if (collider.gameObject.layer == 9) // if the trigger hits the player
         {
             playerOnPlate = false;
         }

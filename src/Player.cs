@@ -37,7 +37,7 @@ public class Player : MonoBehaviour
     [SerializeField] private Material removingBlockMat;
     private Material originalBlockMat;
 
-    // Tidying ins pector
+    // Blocks
     [SerializeField] private GameObject transparentBlock;
     [SerializeField] private GameObject blockToInstantiate;
     private GameObject blockToRemove;
@@ -52,7 +52,7 @@ public class Player : MonoBehaviour
     private float jumpForce;
     [SerializeField] private float baseJumpForce;
     private float xRotation;
-    private bool jumpImput;
+    private bool jumpInput;
     private bool jumpCooldown;
     [SerializeField] private float groundCheckRadius;
     [SerializeField] private float moveSpeedDeterioration;
@@ -123,11 +123,11 @@ public class Player : MonoBehaviour
         // Jumping
         if (Input.GetKey(KeyCode.Space))
         {
-            jumpImput = true;
+            jumpInput = true;
         }
         else
         {
-            jumpImput = false;
+            jumpInput = false;
         }
 
         if(Input.GetKeyDown(KeyCode.R))
@@ -227,7 +227,7 @@ public class Player : MonoBehaviour
     private void Jump()
     {
         // Apply jump force when on the ground
-        if (jumpImput)
+        if (jumpInput)
         {
             if (isGrounded || onCoyoteTime)
             {
@@ -259,11 +259,11 @@ public class Player : MonoBehaviour
 
         // Each block removes baseMoveSpeed / moveSpeedDeterioration; for example base 10 and
         // deterioration 5 remove 2 per block, so 5 blocks reach zero speed.
-        float calculation = baseMoveSpeed / moveSpeedDeterioration;
-        float vignetteCalculation = 1 / vignetteDeterioration;
+        float moveSpeedLossPerBlock = baseMoveSpeed / moveSpeedDeterioration;
+        float vignettePerBlock = 1 / vignetteDeterioration;
 
         // Allows movement speed to downgrade progessively as you place more blocks, but allways at the same rate.
-        float movementSpeed = baseMoveSpeed - (calculation * previousListCount);
+        float movementSpeed = baseMoveSpeed - (moveSpeedLossPerBlock * previousListCount);
 
         // Allows jump force to downgrade progessively as you place more blocks
         float jumpingForce = Mathf.Lerp(baseJumpForce, 0, (previousListCount / jumpForceDeterioration));
@@ -280,7 +280,7 @@ public class Player : MonoBehaviour
 
         // Vignette grows by 1 / vignetteDeterioration per block; for example with 4, two blocks
         // give 0.5.
-        volumeVignette.intensity.value = previousListCount * vignetteCalculation;
+        volumeVignette.intensity.value = previousListCount * vignettePerBlock;
 
         moveSpeed = movementSpeed;
         jumpForce = jumpingForce;
@@ -294,38 +294,38 @@ public class Player : MonoBehaviour
         Ray ray = new Ray(playerCamera.position, playerCamera.forward);
 
         // Shoot a ray from the camera, if it hits a obstructive layer, do not allow block placement
-        RaycastHit hitInfo1;
+        RaycastHit nearestHit;
         // The first ray uses every layer so removal and obstruction see whatever is nearest.
-        if (Physics.Raycast(ray, out hitInfo1, rayDistance))
+        if (Physics.Raycast(ray, out nearestHit, rayDistance))
         {
-            HandleBlockRemoval(hitInfo1);
+            HandleBlockRemoval(nearestHit);
 
-            if ((obstructionLayer & (1 << hitInfo1.collider.gameObject.layer)) != 0)
+            if ((obstructionLayer & (1 << nearestHit.collider.gameObject.layer)) != 0)
             {
-                Debug.Log("Obstruction detected: " + hitInfo1.collider.name);
+                Debug.Log("Obstruction detected: " + nearestHit.collider.name);
 
                 if(transparentBlock.activeSelf)
                 {
                     transparentBlock.SetActive(false); 
                 }
 
-                prevHitBlock = hitInfo1.collider.gameObject;
+                prevHitBlock = nearestHit.collider.gameObject;
 
                 return;
             }
         }
 
         // Shoots a ray from the camera, if it hits a interactable layer, set the position of the transparent block to that blocks position.
-        RaycastHit hitInfo2;
+        RaycastHit interactableHit;
 
-        if (Physics.Raycast(ray, out hitInfo2, rayDistance, interactableLayer))
+        if (Physics.Raycast(ray, out interactableHit, rayDistance, interactableLayer))
         {
             if (!transparentBlock.activeSelf) // if the transparent block is not active, make it active
             {
                 transparentBlock.SetActive(true); 
             }
 
-            if(prevHitBlock != hitInfo2.collider.gameObject) // when the player hits a new block
+            if(prevHitBlock != interactableHit.collider.gameObject) // when the player hits a new block
             {
                 // A new target clears the grounded-based unplaceable state left from the last
                 // target.
@@ -333,7 +333,7 @@ public class Player : MonoBehaviour
             }
 
             // calculates the position of the block relative to where was hit
-            Vector3 blockInstantiatePos = GetCorrectBlockPosition(hitInfo2); 
+            Vector3 blockInstantiatePos = GetCorrectBlockPosition(interactableHit); 
             transparentBlock.transform.position = blockInstantiatePos; // moves the preview block
 
             // Left Click to Spawn Block
@@ -347,7 +347,7 @@ public class Player : MonoBehaviour
                 }
             }
 
-            prevHitBlock = hitInfo2.collider.gameObject;
+            prevHitBlock = interactableHit.collider.gameObject;
         }
         else // Added so that the transparent block does not remain after moving from a block of interest
         {
