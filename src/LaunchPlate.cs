@@ -31,7 +31,7 @@ public class LaunchPlate : MonoBehaviour
     void Start()
     {
         // Rest rotation is always zero Euler, not the rotation the plate was placed with.
-        originalRotation = new Vector3(0, 0, 0);
+        originalRotation = Vector3.zero;
         StartCoroutine(OpenAndClosePlate());
     }
 

@@ -176,7 +176,7 @@ public class Player : MonoBehaviour
     {
         transform.position = checkpointLocation;
         transform.rotation = checkpointRotation;
-        rb.linearVelocity = new Vector3(0, 0, 0);
+        rb.linearVelocity = Vector3.zero;
 
         // Blocks already destroyed yield null entries here; Destroy is given the null reference
         // and the list is cleared anyway.
@@ -201,8 +201,7 @@ public class Player : MonoBehaviour
 
             // Vertical velocity is kept so gravity and jumps are not cancelled by horizontal
             // input.
-            Vector3 updatedMoveVelocity = new Vector3(move.x * moveSpeed, rb.linearVelocity.y, move.z * moveSpeed);
-            rb.linearVelocity = updatedMoveVelocity;
+            rb.linearVelocity = new Vector3(move.x * moveSpeed, rb.linearVelocity.y, move.z * moveSpeed);
         }
     }
 
@@ -367,13 +366,12 @@ public class Player : MonoBehaviour
     /// <param name="_hit">Hit info from the raycast</param>
     private Vector3 GetCorrectBlockPosition(RaycastHit _hit)
     {
-        Vector3 hitNormal = _hit.normal;
         // The preview is pushed out along the surface normal by half the block's x scale from the
         // hit point, so it sits against the surface.
         float blockOffset = blockToInstantiate.transform.localScale.x / 2;
 
         // return the position of the hit combined with the normals offset (the hit position plus the direction is normal to the surface)
-        return _hit.point + (hitNormal * blockOffset); 
+        return _hit.point + (_hit.normal * blockOffset); 
     }
 
     /// <summary>
