@@ -63,12 +63,12 @@ public abstract class SceneTests
 }
 
 /// <summary>
-/// One test a job, J1 to J16 of the plan.
+/// One test a job.
 /// </summary>
 public class JobTests : SceneTests
 {
     [Fact]
-    public void J1_MainMenuShowsTheCursorAndStartGameLoadsSampleScene()
+    public void MainMenuShowsTheCursorAndStartGameLoadsSampleScene()
     {
         Cursor.visible = false;
         Scenes.Load("MainMenu");
@@ -81,7 +81,7 @@ public class JobTests : SceneTests
     }
 
     [Fact]
-    public void J2_BackToMenuLoadsMainMenu()
+    public void BackToMenuLoadsMainMenu()
     {
         Scenes.Load("Complete");
         Scenes.Play("click BackToMenu");
@@ -89,7 +89,7 @@ public class JobTests : SceneTests
     }
 
     [Fact]
-    public void J3_QuitGameQuits()
+    public void QuitGameQuits()
     {
         bool quit = false;
         Action onQuit = () => quit = true;
@@ -101,7 +101,7 @@ public class JobTests : SceneTests
     }
 
     [Fact]
-    public void J4_MouseTurnsThePlayerAndTiltsTheCameraNoFurtherThanStraightDown()
+    public void MouseTurnsThePlayerAndTiltsTheCameraNoFurtherThanStraightDown()
     {
         Scenes.Play("1 Mouse_X=90 Mouse_Y=-120");
         Assert.Equal(1, Scenes.player.transform.forward.x, 3);
@@ -109,7 +109,7 @@ public class JobTests : SceneTests
     }
 
     [Fact]
-    public void J5_AxesMoveThePlayerAtItsSpeedKeepingItsVerticalVelocity()
+    public void AxesMoveThePlayerAtItsSpeedKeepingItsVerticalVelocity()
     {
         Scenes.Play("10 Vertical=1");
         Assert.Equal("(0.00, 1.00, 1.00)", Scenes.player.transform.position.ToString());
@@ -120,14 +120,14 @@ public class JobTests : SceneTests
     }
 
     [Fact]
-    public void J6_HeldSpaceJumpsOncePerGrounding()
+    public void HeldSpaceJumpsOncePerGrounding()
     {
         Scenes.Play("1 Space");
         Assert.Equal(2, Rises(70, out _));
     }
 
     [Fact]
-    public void J7_TabShowsAndHidesThePistolAndPreviewAndClearsTheHighlight()
+    public void TabShowsAndHidesThePistolAndPreviewAndClearsTheHighlight()
     {
         Scenes.Play("1 Tab");
         Assert.True(Scenes.pistol.activeSelf);
@@ -143,7 +143,7 @@ public class JobTests : SceneTests
     }
 
     [Fact]
-    public void J8_LeftClickPlacesABlockAtThePreviewAndAnObstructionHidesIt()
+    public void LeftClickPlacesABlockAtThePreviewAndAnObstructionHidesIt()
     {
         GameObject block = PlaceAhead();
         Assert.Equal("(0.00, 0.25, 1.60)", block.transform.position.ToString());
@@ -159,7 +159,7 @@ public class JobTests : SceneTests
     }
 
     [Fact]
-    public void J9_ABlockInViewIsHighlightedAndRightClickDestroysIt()
+    public void ABlockInViewIsHighlightedAndRightClickDestroysIt()
     {
         GameObject block = PlaceAhead();
         Scenes.Play("1");
@@ -173,7 +173,7 @@ public class JobTests : SceneTests
     }
 
     [Fact]
-    public void J10_EachPlacedBlockWeakensThePlayerAndRemovingItEasesThat()
+    public void EachPlacedBlockWeakensThePlayerAndRemovingItEasesThat()
     {
         PlaceAhead();
         Scenes.Play("2 Vertical=1");
@@ -191,7 +191,7 @@ public class JobTests : SceneTests
     }
 
     [Fact]
-    public void J11_RPutsThePlayerBackAtTheCheckpointAndRemovesTheBlocks()
+    public void RPutsThePlayerBackAtTheCheckpointAndRemovesTheBlocks()
     {
         GameObject block = PlaceAhead();
         Scenes.Play("20 Horizontal=1 Space");
@@ -203,7 +203,7 @@ public class JobTests : SceneTests
     }
 
     [Fact]
-    public void J12_TheBlockDespawnerRemovesTheBlocksAndBecomesTheCheckpoint()
+    public void TheBlockDespawnerRemovesTheBlocksAndBecomesTheCheckpoint()
     {
         GameObject block = PlaceAhead();
         Scenes.Play("45 Vertical=-1");
@@ -215,14 +215,14 @@ public class JobTests : SceneTests
     }
 
     [Fact]
-    public void J13_TheFinishLoadsComplete()
+    public void TheFinishLoadsComplete()
     {
         Scenes.Play("140 Vertical=-1");
         Assert.Equal("Complete", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
-    public void J14_APlateIsPressedWhileThePlayerIsOnItAndDrivesItsDoor()
+    public void APlateIsPressedWhileThePlayerIsOnItAndDrivesItsDoor()
     {
         Material material = Scenes.doorPlate.GetComponent<MeshRenderer>().material;
         Scenes.Play("40 Vertical=1");
@@ -237,7 +237,7 @@ public class JobTests : SceneTests
     }
 
     [Fact]
-    public void J15_TheDoorEasesOpenWhilePressedAndBackAfter()
+    public void TheDoorEasesOpenWhilePressedAndBackAfter()
     {
         Scenes.Play("40 Vertical=1");
         Scenes.Play("100");
@@ -248,7 +248,7 @@ public class JobTests : SceneTests
     }
 
     [Fact]
-    public void J16_ABlockOnItsPlateMakesTheLaunchPlateLaunchThePlayerWithoutSteering()
+    public void ABlockOnItsPlateMakesTheLaunchPlateLaunchThePlayerWithoutSteering()
     {
         PlaceOnLaunchPlatePlate();
         Scenes.Play("1 Tab Mouse_X=180 Mouse_Y=22");
